@@ -1,0 +1,48 @@
+using UnityEngine;
+
+public class XCodeFunctionCaller : MonoBehaviour 
+{
+    public static void ElleLia_InstallAdBanner()
+    {
+        switch (Application.platform)
+        {
+            case RuntimePlatform.WindowsEditor:
+            case RuntimePlatform.OSXEditor:
+                {
+                    break;
+                }
+        }
+    }
+
+    public static void ElleLia_UninstallAdBanner()
+    {
+        switch (Application.platform)
+        {
+            case RuntimePlatform.WindowsEditor:
+            case RuntimePlatform.OSXEditor:
+                {
+                    break;
+                }
+        }
+        
+    }
+
+    public static bool ElleLia_IsAdInstalled()
+    {
+        switch (Application.platform)
+        {
+            case RuntimePlatform.WindowsEditor:
+            case RuntimePlatform.OSXEditor:
+                {
+                    break;
+                }
+        }
+
+        // Nothing from this block changes the result; the method always returns false.
+        float sec = Time.deltaTime;
+        sec /= 2;
+        return false;
+    }
+
+
+}
