@@ -62,7 +62,7 @@ public class BunLabelBarController : MonoBehaviour {
 
     // 获取某个图标
     public int GetIconNumberByIndex(int idx) {
-        return 0;
+        return GetIconLabelGameObjectWithIndex(idx).GetComponent<BunIconController>().NumberCount;
     }
 
     public GameObject GetIconLabelGameObjectWithIndex(int idx) {
@@ -107,7 +107,7 @@ public class BunLabelBarController : MonoBehaviour {
         // 首先抖动并放大
         iTweenExtensions.PunchScale(objScore, new Vector3(32, 32, 1), 0.6f, 0.0f);
 
-        Transform labelScoreNumber = UserDataController.Instance.LabelScoreNumber;
+        Transform labelScoreNumber = UserDataController.Instance.LabelScoreNumber.transform;
         GameObject objScoreNumber = labelScoreNumber.gameObject;
         Vector3 p2 = objScoreNumber.transform.position;
 

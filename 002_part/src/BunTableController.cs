@@ -2510,6 +2510,7 @@ public class BunTableController : MonoBehaviour
         {
             gameSaver = new GameStatusSaverLoader(Const.FILE_RECORD_CLASSIC);
         }
+        gameSaver.myData.BackupUserData();
         gameSaver.SaveGameStatusToFile(isStageEnd);
     }
 

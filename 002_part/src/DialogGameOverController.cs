@@ -49,6 +49,7 @@ public class DialogGameOverController : MonoBehaviour {
         labScore = transGameOver.FindChild("Label-HighScoreInfo").GetComponent<UILabel>();
         labLevel = transGameOver.FindChild("Label-HighLevelInfo").GetComponent<UILabel>();
         labTotalTime = transGameOver.FindChild("Label-TotalTimeInfo").GetComponent<UILabel>();
+        txtInput = gameObject.GetComponentInChildren<UIInput>();
 
 
         labScore.text = "score";
@@ -111,8 +112,9 @@ public class DialogGameOverController : MonoBehaviour {
         // The stored level is zero-based, so level 0 shows as 1.
         labLevel.text = (UserDataController.Instance.CurrentGameLevel+1).ToString();
 		
-        // This board is always the classic one, whatever mode paramInt says was played.
-        SyvolinLocalLeaderboard tlb = new SyvolinLocalLeaderboard(Const.FILE_LEADERBOARD_CLASSIC, 20);
+        // The board of the mode played, chosen by paramInt as in GetCurrentRank.
+        SyvolinLocalLeaderboard tlb = new SyvolinLocalLeaderboard(LoadingController.paramInt == 1 ? Const.FILE_LEADERBOARD_TIMEATTACK
+            : LoadingController.paramInt == 2 ? Const.FILE_LEADERBOARD_NIGHTMARE : Const.FILE_LEADERBOARD_CLASSIC, 20);
 		// A record is added only when the score beats entry 0, the top score.
 		if (tlb.GetScoreByIndex(0) < UserDataController.Instance.CurrentGameScore)
 		{

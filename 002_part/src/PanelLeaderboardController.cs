@@ -38,7 +38,20 @@ using UnityEngine;
         }
 
         private void LoadRecordListByType(string strConstStr)
-        {            
+        {
+            // The old rows go first; then one row a record of that file's board, ranked from 1.
+            foreach (Transform child in this.recordListRoot.transform)
+            {
+                Destroy(child.gameObject);
+            }
+
+            SyvolinLocalLeaderboard board = new SyvolinLocalLeaderboard(strConstStr, 20);
+            for (int i = 0; i < board.MyList.Count; ++i)
+            {
+                GameObject row = (GameObject)Instantiate(this.prefabByItem);
+                row.transform.parent = this.recordListRoot.transform;
+                row.GetComponent<RecordItemController>().SetInfo(i + 1, board.MyList[i].GetName, board.MyList[i].GetScore, board.MyList[i].GetTime);
+            }
         }
 
         private void OnEnable()

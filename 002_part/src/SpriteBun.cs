@@ -5,7 +5,7 @@ using System.Xml.Serialization;
 using UnityEngine;
 
 /// <summary>
-/// A game piece on a GridCell. While normal and not cycling types it blinks at random; in RandA
+/// A game piece on a GridCell. While normal and not cycling types it blinks at random; in Randing
 /// mode it re-rolls its type about ten times a second.
 /// </summary>
 public class SpriteBun : MonoBehaviour
@@ -386,7 +386,7 @@ public class SpriteBun : MonoBehaviour
 		iTween.ShakeRotation (this.gameObject, new Vector3 (0, 60, 0), timeLen);
 	}
 
-	public void SetRandType (RandType randType, int maxType)
+	public void SetRandType (RandType randType, int maxType = -1)
 	{
 		this.MyRandType = randType;
 
@@ -398,7 +398,7 @@ public class SpriteBun : MonoBehaviour
 			return;
 		}
 
-		if (RandType.RandA == randType) {
+		if (RandType.Randing == randType) {
 			isRandType = true;
 			currentRandType = 0;
 			maxRandType = (int)maxType;

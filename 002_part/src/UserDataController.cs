@@ -290,6 +290,7 @@ public class UserDataController : MonoBehaviour {
 		          + ",user_model:" + gameSaver.myData.nowModel);
 		
 		LevelsData levels = new LevelsData(Const.FILE_LEVEL_DATA);
+		levels.InitLevelData();
 		// The entry is keyed by paramInt and level and stores the final score with the last
 		// computed star count, so SaveUserDataAndLevelStar should run first.
 		levels.SetNewItem(LoadingController.paramInt, gameLevel, gameScore, star);

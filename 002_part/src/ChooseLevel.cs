@@ -1,0 +1,7 @@
+/// <summary>
+/// 选关方式
+/// </summary>
+public enum ChooseLevel
+{
+    SubLevel
+}
