@@ -365,13 +365,16 @@ public class BunTableController : MonoBehaviour
                                 {
                                     if (gameLogic.GameGrid[x, y].Bun.IsRandType)
                                     {
-                                        return;
+                                        oneTip = gameLogic.GameGrid[x, y].Bun;
                                     }
                                 }
                             }
-                            int xx = Random.Range(0, normalGridColumnCount - 1);
-                            int yy = Random.Range(0, normalGridRowCount - 1);
-                            gameLogic.GameGrid[xx, yy].Bun.SetRandType(RandType.Randing, gameLogic.GameSizeDefine.bunTypeCount);
+                            if (null == oneTip)
+                            {
+                                int xx = Random.Range(0, normalGridColumnCount - 1);
+                                int yy = Random.Range(0, normalGridRowCount - 1);
+                                gameLogic.GameGrid[xx, yy].Bun.SetRandType(RandType.Randing, gameLogic.GameSizeDefine.bunTypeCount);
+                            }
                         }
                     }
                 }

@@ -11,6 +11,30 @@ public class GameLogicMatchThree
     private GridCell[,] gameGrid = new GridCell[Const.MAX_COLS_COUNT, Const.MAX_ROWS_COUNT];
     private GameSizeItem gameSizeDefine = new GameSizeItem();
 
+    /// <summary>
+    /// Hashes the string keys the same way in every run, so that with the same random numbers the
+    /// matches are handled in the same order.
+    /// </summary>
+    private class FixedKeyComparer : IEqualityComparer
+    {
+        bool IEqualityComparer.Equals(object a, object b)
+        {
+            return a.Equals(b);
+        }
+
+        public int GetHashCode(object key)
+        {
+            int hash = 0;
+            foreach (char c in key.ToString())
+            {
+                hash = hash * 31 + c;
+            }
+            return hash;
+        }
+    }
+
+    private static readonly FixedKeyComparer keyComparer = new FixedKeyComparer();
+
     public GameLogicMatchThree()
     {
         for (int x = 0; x < Const.MAX_COLS_COUNT; x++)
@@ -115,7 +139,7 @@ public class GameLogicMatchThree
             }
         }
 
-        Hashtable hash = new Hashtable();
+        Hashtable hash = new Hashtable(keyComparer);
         for (int i = 0; i < runs.Count; i++)
         {
             if (group[i] != i)
@@ -123,6 +147,7 @@ public class GameLogicMatchThree
                 continue;
             }
             MatchItemData item = new MatchItemData();
+            item.hashBun = new Hashtable(keyComparer);
             item.isHorizontal = i < horizontalCount;
             List<GridCell> first = runs[i];
             item.bunCenter = first[first.Count / 2].Bun;
