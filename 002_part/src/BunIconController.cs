@@ -124,6 +124,7 @@ public class BunIconController : MonoBehaviour {
     // 设置图片的显示参数
     void SetSpriteColor( Color newColor ) {
         gameObject.transform.Find("SlicedSpritePanel").GetComponent<UISlicedSprite>().color = newColor;
+      
     }
 
     // 设置泡泡类型

@@ -38,7 +38,7 @@ using UnityEngine;
         }
 
         private void LoadRecordListByType(string strConstStr)
-        {
+        {            
             // The old rows go first; then one row a record of that file's board, ranked from 1.
             foreach (Transform child in this.recordListRoot.transform)
             {

@@ -105,10 +105,6 @@ namespace UnityEngine
         public int layer;
         private readonly Transform myTransform;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name)
         {
             this.name = name;
@@ -238,11 +234,6 @@ namespace UnityEngine
             Engine.SendMessage(this, methodName, null, false, SendMessageOptions.RequireReceiver);
         }
 
-        public void SendMessage(string methodName, object value)
-        {
-            Engine.SendMessage(this, methodName, value, true, SendMessageOptions.RequireReceiver);
-        }
-
         public void SendMessage(string methodName, SendMessageOptions options)
         {
             Engine.SendMessage(this, methodName, null, false, options);
@@ -325,16 +316,6 @@ namespace UnityEngine
         public void SendMessage(string methodName)
         {
             owner.SendMessage(methodName);
-        }
-
-        public void SendMessage(string methodName, object value)
-        {
-            owner.SendMessage(methodName, value);
-        }
-
-        public void SendMessage(string methodName, SendMessageOptions options)
-        {
-            owner.SendMessage(methodName, options);
         }
 
         public AudioSource audio

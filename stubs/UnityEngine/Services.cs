@@ -307,7 +307,6 @@ namespace UnityEngine
                     hit = true;
                     hitInfo.transform = go.transform;
                     hitInfo.distance = t;
-                    hitInfo.point = ray.origin + ray.direction * t;
                 }
             }
             return hit;

@@ -220,7 +220,6 @@ namespace UnityEngine
     public struct RaycastHit
     {
         public Transform transform;
-        public Vector3 point;
         public float distance;
     }
 
@@ -254,11 +253,6 @@ namespace UnityEngine
             return Math.Abs(value);
         }
 
-        public static float Abs(float value)
-        {
-            return Math.Abs(value);
-        }
-
         public static int CeilToInt(float f)
         {
             return (int)Math.Ceiling(f);
@@ -278,11 +272,6 @@ namespace UnityEngine
         public static int Range(int min, int max)
         {
             return max <= min ? min : generator.Next(min, max);
-        }
-
-        public static float Range(float min, float max)
-        {
-            return min + (float)generator.NextDouble() * (max - min);
         }
 
         public static float value
