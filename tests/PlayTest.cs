@@ -79,6 +79,15 @@ public class PlayTest : EngineTest
         return false;
     }
 
+    /// <summary>Runs frames until done() holds, for at most two seconds.</summary>
+    static void FramesUntil(Func<bool> done)
+    {
+        for (int i = 0; i < 120 && !done(); i++)
+        {
+            EngineHost.Frame();
+        }
+    }
+
     static ulong Score
     {
         get { return UserDataController.Instance.CurrentGameScore; }
@@ -165,7 +174,7 @@ public class PlayTest : EngineTest
     }
 
     [Fact]
-    public void ExplodePieceClearsItsBlockWhenMatched()
+    public void EffectPiecesClearTheirAreaWhenMatched()
     {
         StartGame(0);
         Paint(Plain[0], Plain[1], Plain[2], Plain[3], "EDADD");
@@ -174,9 +183,22 @@ public class PlayTest : EngineTest
         Assert.Equal(BunEffect.Explode, Cell(3, 0).Bun.Effect);
         SpriteBun[] block = { Cell(2, 1).Bun, Cell(3, 1).Bun, Cell(4, 1).Bun };
         SpriteBun outside = Cell(1, 1).Bun;
-        Run("swap 2 0 2 1", "wait 0.45");
+        Run("swap 2 0 2 1");
+        FramesUntil(() => block[1].IsMoving);
         Assert.All(block, p => Assert.True(p.IsMoving));
         Assert.False(outside.IsMoving);
+
+        StartGame(0);
+        Paint("ABCDE", "CDEAB", "EAACD", "BCAEA", "AABAC");
+        Run("swap 2 0 3 0", "wait 2");
+        Paint("ABCDE", "CDEAB", "EABCD", "BADEC", "AEACB");
+        Assert.Equal(BunEffect.Cross, Cell(2, 0).Bun.Effect);
+        SpriteBun[] cross = { Cell(2, 2).Bun, Cell(2, 4).Bun, Cell(4, 0).Bun };
+        SpriteBun[] apart = { Cell(0, 1).Bun, Cell(4, 1).Bun };
+        Run("swap 1 0 1 1");
+        FramesUntil(() => cross[0].IsMoving);
+        Assert.All(cross, p => Assert.True(p.IsMoving));
+        Assert.All(apart, p => Assert.False(p.IsMoving));
     }
 
     [Fact]
