@@ -100,6 +100,10 @@ public class BoardRulesTest : EngineTest
         Assert.Equal(MatchType.MatchCross, cross.itemType);
         Assert.Equal(5, cross.hashBun.Count);
         Assert.Same(Bun(logic, 0, 0), cross.bunCenter);
+
+        MatchItemData chained = Matches(Board("AAA", "ABC", "AAA")).Single();
+        Assert.Equal(MatchType.MatchCross, chained.itemType);
+        Assert.Equal(7, chained.hashBun.Count);
     }
 
     [Fact]

@@ -115,7 +115,7 @@ public class GameLogicMatchThree
             AddRuns(runs, line);
         }
 
-        // 有公共棋格的连线合为一组
+        // 有公共棋格的连线合为一组，组号取组内最小的序号
         int[] group = new int[runs.Count];
         for (int i = 0; i < runs.Count; i++)
         {
@@ -127,7 +127,7 @@ public class GameLogicMatchThree
             {
                 if (null != SharedCell(runs[i], runs[j]))
                 {
-                    int from = group[j], to = group[i];
+                    int from = Mathf.Max(group[i], group[j]), to = Mathf.Min(group[i], group[j]);
                     for (int k = 0; k < runs.Count; k++)
                     {
                         if (group[k] == from)

@@ -253,6 +253,16 @@ namespace UnityEngine
             return Math.Abs(value);
         }
 
+        public static int Max(int a, int b)
+        {
+            return Math.Max(a, b);
+        }
+
+        public static int Min(int a, int b)
+        {
+            return Math.Min(a, b);
+        }
+
         public static int CeilToInt(float f)
         {
             return (int)Math.Ceiling(f);
