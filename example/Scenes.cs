@@ -42,7 +42,7 @@ public static class Scenes
         }
         foreach (Type t in components)
         {
-            go.AddComponent(t.Name);
+            go.AddComponent(t);
         }
         return go;
     }
@@ -52,7 +52,7 @@ public static class Scenes
         GameObject go = EngineHost.CreatePrefab(name);
         foreach (Type t in components)
         {
-            go.AddComponent(t.Name);
+            go.AddComponent(t);
         }
         return go;
     }

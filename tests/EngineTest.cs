@@ -52,4 +52,26 @@ public abstract class EngineTest : IDisposable
     {
         get { return Application.loadedLevelName; }
     }
+
+    /// <summary>The rows the host's board command printed, top row first.</summary>
+    protected static string[] Rows(string printed)
+    {
+        return printed.Replace("\r", "").Split('\n', StringSplitOptions.RemoveEmptyEntries);
+    }
+
+    protected static bool HasLineOfThree(string[] rows)
+    {
+        for (int y = 0; y < rows.Length; y++)
+        {
+            for (int x = 0; x < rows[y].Length; x++)
+            {
+                char c = rows[y][x];
+                if ((x >= 2 && rows[y][x - 1] == c && rows[y][x - 2] == c) || (y >= 2 && rows[y - 1][x] == c && rows[y - 2][x] == c))
+                {
+                    return true;
+                }
+            }
+        }
+        return false;
+    }
 }

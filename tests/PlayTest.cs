@@ -49,28 +49,21 @@ public class PlayTest : EngineTest
         }
     }
 
-    static string[] Rows(string printed)
-    {
-        return printed.Replace("\r", "").Split('\n', StringSplitOptions.RemoveEmptyEntries);
-    }
-
     /// <summary>Whether the piece at x, y (row 0 at the bottom) makes a line when swapped with a neighbour.</summary>
     static bool HasMove(string[] rows, int x, int y)
     {
-        char[][] grid = rows.Reverse().Select(r => r.ToCharArray()).ToArray();
+        char[][] grid = rows.Select(r => r.ToCharArray()).ToArray();
+        int row = rows.Length - 1 - y;
         foreach (var (dx, dy) in new[] { (1, 0), (-1, 0), (0, 1), (0, -1) })
         {
-            int nx = x + dx, ny = y + dy;
+            int nx = x + dx, ny = row - dy;
             if (nx < 0 || ny < 0 || ny >= grid.Length || nx >= grid[ny].Length)
             {
                 continue;
             }
-            (grid[y][x], grid[ny][nx]) = (grid[ny][nx], grid[y][x]);
-            bool line = Enumerable.Range(0, grid.Length).Any(j => Enumerable.Range(0, grid[j].Length - 2).Any(i =>
-                            grid[j][i] == grid[j][i + 1] && grid[j][i] == grid[j][i + 2]))
-                     || Enumerable.Range(0, grid[0].Length).Any(i => Enumerable.Range(0, grid.Length - 2).Any(j =>
-                            grid[j][i] == grid[j + 1][i] && grid[j][i] == grid[j + 2][i]));
-            (grid[y][x], grid[ny][nx]) = (grid[ny][nx], grid[y][x]);
+            (grid[row][x], grid[ny][nx]) = (grid[ny][nx], grid[row][x]);
+            bool line = HasLineOfThree(grid.Select(r => new string(r)).ToArray());
+            (grid[row][x], grid[ny][nx]) = (grid[ny][nx], grid[row][x]);
             if (line)
             {
                 return true;

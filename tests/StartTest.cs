@@ -12,27 +12,6 @@ public class StartTest : EngineTest
         return new SyvolinLocalLeaderboard(file, 20).MyList.Select(r => r.GetScore).ToArray();
     }
 
-    static string[] BoardRows(string printed)
-    {
-        return printed.Split('\n', StringSplitOptions.RemoveEmptyEntries);
-    }
-
-    static bool HasLineOfThree(string[] rows)
-    {
-        for (int y = 0; y < rows.Length; y++)
-        {
-            for (int x = 0; x < rows[y].Length; x++)
-            {
-                char c = rows[y][x];
-                if ((x >= 2 && rows[y][x - 1] == c && rows[y][x - 2] == c) || (y >= 2 && rows[y - 1][x] == c && rows[y - 2][x] == c))
-                {
-                    return true;
-                }
-            }
-        }
-        return false;
-    }
-
     [Fact]
     public void MainMenuSeedsTheBoardsOnceAndFitsTheCameras()
     {
@@ -94,7 +73,7 @@ public class StartTest : EngineTest
             Assert.Equal(0, LoadingController.level);
 
             Run("wait 1");
-            string[] rows = BoardRows(Run("board"));
+            string[] rows = Rows(Run("board"));
             Assert.Equal(size, rows.Length);
             Assert.All(rows, r => Assert.Matches("^[A-Z]{" + size + "}$", r));
             Assert.False(HasLineOfThree(rows));
@@ -134,7 +113,7 @@ public class StartTest : EngineTest
         Assert.Null(BunTableController.Instance.GetCellByXy(0, 0).Bun);
 
         Run("wait 1");
-        string[] rows = BoardRows(Run("board"));
+        string[] rows = Rows(Run("board"));
         Assert.Equal(5, rows.Length);
         Assert.False(HasLineOfThree(rows));
         string shown = Run("show");

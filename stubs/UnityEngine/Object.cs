@@ -221,7 +221,7 @@ namespace UnityEngine
             return AddComponent(t);
         }
 
-        internal Component AddComponent(Type type)
+        public Component AddComponent(Type type)
         {
             Component c = (Component)Activator.CreateInstance(type, true);
             Attach(c);
