@@ -99,6 +99,10 @@ public class PlayTest : EngineTest
         Assert.DoesNotContain('.', Run("board"));
         Assert.Contains("Label-ScoreNumber=" + Score, Run("show"));
         Assert.True(BunTableController.Instance.IsQuieted());
+
+        // The pooled pop-up that showed +30 shows a doubled score alone.
+        BunLabelBarController.Instance.AddScoreLabel(Vector3.zero, 60, 0, true);
+        Assert.Contains("LabelScore(Clone)=+30X2\n", Run("show").Replace("\r", ""));
     }
 
     [Fact]
@@ -118,6 +122,7 @@ public class PlayTest : EngineTest
         Assert.True(home == a.transform.position);
         Assert.False(a.IsMoving || b.IsMoving);
         Assert.Equal(0UL, Score);
+        Assert.All(new[] { a, b }, p => Assert.StartsWith("bun-" + (char)('A' + p.bunType), p.BunSprite.GetCurrentSpriteDef().name));
     }
 
     [Fact]

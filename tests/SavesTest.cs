@@ -60,6 +60,9 @@ public class SavesTest : EngineTest
         Assert.Equal(new object[] { 1, 5, 900UL, 3 }, new object[] { item.model, item.level, item.score, item.star });
         Assert.DoesNotContain(loaded.MyList, i => i.model == 3);
         Assert.Null(loaded.GetDataItem(360));
+
+        Assert.True(loaded.SaveDataToFile("levels.copy"));
+        Assert.Equal(360, new LevelsData("levels.copy").MyList.Count);
     }
 
     [Fact]

@@ -37,8 +37,8 @@ public class BunIconController : MonoBehaviour {
 	}
 
     /// <summary>
-    /// Setting the count drives the blink: going to 1 from anything else starts it, going to 0 from
-    /// nonzero stops it. Jumping from 1 straight to 2 or more leaves the blink running.
+    /// Setting the count drives the blink: going to 1 from anything else starts it, going to any
+    /// other value stops it.
     /// </summary>
     public int NumberCount
     {
@@ -56,7 +56,7 @@ public class BunIconController : MonoBehaviour {
             }
             // The old value is compared before it is overwritten, so this check must stay above
             // the assignment below.
-            if ( 0 != numberCount && 0 == value) {
+            if ( 1 != value ) {
                 StopBlinkFrame();
             } else if ( 1 != numberCount && 1 == value ) {
                 StartBlinkFrame();

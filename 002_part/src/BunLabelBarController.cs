@@ -92,10 +92,9 @@ public class BunLabelBarController : MonoBehaviour {
         objScore.gameObject.transform.localScale = new Vector3(38, 38, 1);
         UILabel lable = objScore.GetComponent<UILabel>();
 
-        // A doubled score shows the base half plus "X2": a score of 40 gives "+20X2", added after
-        // any text the label already had.
+        // A doubled score shows the base half plus "X2": a score of 40 gives "+20X2".
         if(isDoubled) {
-            lable.text = lable.text + "+" + (score/2).ToString() + "X2";
+            lable.text = "+" + (score/2).ToString() + "X2";
         } else {
             lable.text = "+" + score;
         }

@@ -268,7 +268,7 @@ public class BunTableController : MonoBehaviour
         poolSpriteBun = new GameObjectPool(bunPrefab, (uint)(Const.MAX_COLS_COUNT * Const.MAX_ROWS_COUNT * 2), InitBun, true);
         poolSpriteFrame = new GameObjectPool(bunFramePrefab, (uint)(Const.MAX_COLS_COUNT * Const.MAX_ROWS_COUNT), null, true);
         poolEffectTypeA = new GameObjectPool(effectTypeA, 64, null, true);
-        poolEffectTypeB = new GameObjectPool(effectTypeA, 64, null, true);
+        poolEffectTypeB = new GameObjectPool(effectType, 64, null, true);
     }
 
     // Use this for initialization
@@ -371,8 +371,8 @@ public class BunTableController : MonoBehaviour
                             }
                             if (null == oneTip)
                             {
-                                int xx = Random.Range(0, normalGridColumnCount - 1);
-                                int yy = Random.Range(0, normalGridRowCount - 1);
+                                int xx = Random.Range(0, normalGridColumnCount);
+                                int yy = Random.Range(0, normalGridRowCount);
                                 gameLogic.GameGrid[xx, yy].Bun.SetRandType(RandType.Randing, gameLogic.GameSizeDefine.bunTypeCount);
                             }
                         }
@@ -1246,6 +1246,7 @@ public class BunTableController : MonoBehaviour
                     labelRebuild.SetActive(false);
                 }
                 iTween.Resume();
+                CancelInvoke("UpdateByCheckGameStatus");
                 InvokeRepeating("UpdateByCheckGameStatus", 0.0f, 0.33333334f);
 
                 for (int i = 0; i < Const.MAX_FINGER_COUNT; i++)
@@ -1595,8 +1596,8 @@ public class BunTableController : MonoBehaviour
                             // after the previous one.
                             StartCoroutine(AniMoveBunToPosition(me, pos, 0.015f * nRemoveCount, timeForDropBun * nMoveStep));
                             nRemoveCount++;
-                            break;
                         }
+                        break;
                     }
                 }
             }
@@ -1625,7 +1626,7 @@ public class BunTableController : MonoBehaviour
         needToDestroyBunCount[nX]--;
         currentBun.StopBlinkFrame();
 
-        if (normalGridColumnCount - 1 == currentBun.Cell.y)
+        if (normalGridRowCount - 1 == currentBun.Cell.y)
         {
             RemoveBunSpriteAndDataFromGrid(currentBun);
             CheckAndBronNewBunWithColumn(nX);
@@ -1649,7 +1650,7 @@ public class BunTableController : MonoBehaviour
         needToDestroyBunCount[nX]--;
         currentBun.StopBlinkFrame();
 
-        if (normalGridColumnCount - 1 == currentBun.Cell.y)
+        if (normalGridRowCount - 1 == currentBun.Cell.y)
         {
             RemoveBunSpriteAndDataFromGrid(currentBun);
         }

@@ -148,6 +148,7 @@ public class LevelsData {
 	public bool SaveDataToFile (string fileName="") {
 			if ("" != fileName) {
 				filePathName = Application.persistentDataPath + "/"+fileName;
+				shortFileName = fileName;
 			}
 			return CreateNewDataToFile( );
 	}

@@ -262,6 +262,7 @@ public class SpriteBun : MonoBehaviour
 		// expression per type; types above 8 all use expression 5.
 		if (imageType == 0) {
 			SetBunTypeTo ("bun-" + ((char)(65 + bunType)));
+			spirteBaseName = "bun-" + ((char)(65 + bunType));
 
 			switch (t) {
 

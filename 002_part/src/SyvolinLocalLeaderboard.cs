@@ -118,7 +118,7 @@ public class SyvolinLocalLeaderboard
 	{
 		UInt64 ret = 0;
 
-		if (null != MyList && MyList.Count > 0) {
+		if (null != MyList && MyList.Count > index) {
 			ret = MyList [index].GetScore;
 			Debug.Log ("Score1=" + ret);
 		} else {
@@ -186,9 +186,10 @@ public class SyvolinLocalLeaderboard
 	public bool SaveDataToFile (string fileName = "")
 	{
 		
-		// An empty name keeps the current path.
+		// An empty name keeps the current file.
 		if (string.Empty != fileName) {
 			filePathName = Application.persistentDataPath + "/" + fileName;
+			shortFileName = fileName;
 		}
 
 		return CreateNewDataToFile ();
