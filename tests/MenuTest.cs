@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J14 to J17: the main menu's panels and the calls to the phone's activity.</summary>
+/// <summary>The main menu's panels and the calls to the phone's activity.</summary>
 public class MenuTest : EngineTest
 {
     static Color Tint(string button)

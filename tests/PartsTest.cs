@@ -14,7 +14,7 @@ public class MouseDownCounter : MonoBehaviour
     }
 }
 
-/// <summary>J19: the parts other scripts and scenes use.</summary>
+/// <summary>The parts other scripts and scenes use.</summary>
 public class PartsTest : EngineTest
 {
     static void Frames(int n)

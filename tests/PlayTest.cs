@@ -5,7 +5,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J7 to J13 and J18: a game played through the host, from the first swap to its end.</summary>
+/// <summary>A game played through the host, from the first swap to its end.</summary>
 public class PlayTest : EngineTest
 {
     // A 5 x 5 classic board with no line, top row first; its one move is at the top left.

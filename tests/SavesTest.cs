@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J20: the leaderboards, the level data and the continue files.</summary>
+/// <summary>The leaderboards, the level data and the continue files.</summary>
 public class SavesTest : EngineTest
 {
     [Fact]

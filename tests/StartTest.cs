@@ -4,7 +4,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-/// <summary>J1 to J6: from the main menu to a started game, through the host.</summary>
+/// <summary>From the main menu to a started game, through the host.</summary>
 public class StartTest : EngineTest
 {
     static ulong[] Scores(string file)
