@@ -168,17 +168,17 @@ public class BunLabelBarController : MonoBehaviour {
         fingerPrefab.gameObject.transform.localScale = new Vector3(171, 256, 1);
         fingerPrefab.SetActive(true);
 
-        // obj4 is a near-zero-scale copy of the finger placed at the target bun. It only marks the
-        // world position that the finger ping-pongs toward.
-        GameObject obj4 = (GameObject)GameObject.Instantiate(fingerPrefab, bun1Pos, Quaternion.identity);
-        obj4.transform.parent = gameObject.transform.parent.parent;
-        obj4.transform.localPosition = new Vector3(p2.x 
+        // fingerTarget is a near-zero-scale copy of the finger placed at the target bun. It only
+        // marks the world position that the finger ping-pongs toward.
+        GameObject fingerTarget = (GameObject)GameObject.Instantiate(fingerPrefab, bun1Pos, Quaternion.identity);
+        fingerTarget.transform.parent = gameObject.transform.parent.parent;
+        fingerTarget.transform.localPosition = new Vector3(p2.x 
             - gameObject.transform.parent.parent.position.x - 10, p2.y + 10, p2.z);
-        obj4.transform.localRotation = new Quaternion(0, 0, 0, 0);
-        obj4.gameObject.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
-        obj4.SetActive(true);
+        fingerTarget.transform.localRotation = new Quaternion(0, 0, 0, 0);
+        fingerTarget.gameObject.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
+        fingerTarget.SetActive(true);
 
-        iTweenExtensions.MoveTo(fingerPrefab, obj4.transform.position, 
+        iTweenExtensions.MoveTo(fingerPrefab, fingerTarget.transform.position, 
             1.0f, 0.0f, EaseType.linear, LoopType.pingPong);
     }
 

@@ -871,7 +871,7 @@ public class BunTableController : MonoBehaviour
         }
         if (bun.MyRandType.Equals(RandType.RandCombo12))
         {
-            addScore = GetCombo16Bombo(bun) * Const.SPECIAL_SCORE_MULTIPLE;
+            addScore = GetCombo12Bombo(bun) * Const.SPECIAL_SCORE_MULTIPLE;
         }
 
         // The bomb is disarmed and the bomb-present flag cleared before scoring, so a second hit
@@ -962,7 +962,7 @@ public class BunTableController : MonoBehaviour
         return nRet;
     }
 
-    public int GetCombo16Bombo(SpriteBun bun)
+    public int GetCombo12Bombo(SpriteBun bun)
     {
         int x = bun.Cell.x; int y = bun.Cell.y;
         // Here unassigned columns start at 0 instead of -1. When no third column fits, column 0 is
@@ -1940,16 +1940,16 @@ public class BunTableController : MonoBehaviour
 
     private GameObject SpawnEffectWithGameObject(GameObject go, float destroyDelay, GameObjectPool pool)
     {
-        GameObject ppaa = pool.Spawn();
-        ppaa.transform.parent = go.transform.parent;
-        ppaa.transform.localPosition = go.transform.localPosition;
+        GameObject goEffect = pool.Spawn();
+        goEffect.transform.parent = go.transform.parent;
+        goEffect.transform.localPosition = go.transform.localPosition;
         // The effect is placed 10 units in front of the piece in local z so it draws over it.
-        ppaa.transform.localPosition = new Vector3(go.transform.localPosition.x, go.transform.localPosition.y, go.transform.localPosition.z - 10);
-        ppaa.transform.localRotation = go.transform.localRotation;
-        SyvolinHelper.SetGameObjectLayerRecursively(ppaa, go.layer);
-        SetParticlesActive(ppaa, true);
-        StartCoroutine(DelayDestroyEffectObjectWithPool(ppaa, pool, destroyDelay));
-        return ppaa;
+        goEffect.transform.localPosition = new Vector3(go.transform.localPosition.x, go.transform.localPosition.y, go.transform.localPosition.z - 10);
+        goEffect.transform.localRotation = go.transform.localRotation;
+        SyvolinHelper.SetGameObjectLayerRecursively(goEffect, go.layer);
+        SetParticlesActive(goEffect, true);
+        StartCoroutine(DelayDestroyEffectObjectWithPool(goEffect, pool, destroyDelay));
+        return goEffect;
     }
 
     private bool comboHit(SpriteBun bun)
@@ -2717,11 +2717,11 @@ public class BunTableController : MonoBehaviour
             // The counter is reset here so the next candidate also gets its full number of pulses.
             tipTimes = 3;
             currentTipIndex++;
-            SpriteBun guan = lastSelectedBunByFinger[currentTipIndex % lastSelectedBunByFinger.Length];
-            if (null != guan)
+            SpriteBun nextBun = lastSelectedBunByFinger[currentTipIndex % lastSelectedBunByFinger.Length];
+            if (null != nextBun)
             {
-                guan.StartBlinkFrame();
-                GameObject goInterm = guan.gameObject;
+                nextBun.StartBlinkFrame();
+                GameObject goInterm = nextBun.gameObject;
                 iTween.ScaleFrom(goInterm, 
                                  iTween.Hash("name", "Tip",
                                             "Time", 1.0f,
@@ -2762,34 +2762,34 @@ public class BunTableController : MonoBehaviour
 
     private GameObject CreateNewFrameWithGridXY(int x, int y)
     {
-        GameObject sponge = CreateNewFrame(x, y);
-        gameLogic.GameGrid[x, y].Frame = sponge.GetComponent<SpriteBunFrame>();
+        GameObject objFrame = CreateNewFrame(x, y);
+        gameLogic.GameGrid[x, y].Frame = objFrame.GetComponent<SpriteBunFrame>();
         gameLogic.GameGrid[x, y].IsLocked = false;
         gameLogic.GameGrid[x, y].Frame.StopBlinkFrame(false);
-        return sponge;
+        return objFrame;
     }
 
     private GameObject CreateNewBunWithGridXY(int x, int y)
     {
-        GameObject sponge = CreateNewBun(x, y);
-        if (null != sponge)
+        GameObject objBun = CreateNewBun(x, y);
+        if (null != objBun)
         {
-            SpriteBun script = sponge.GetComponent<SpriteBun>();
+            SpriteBun script = objBun.GetComponent<SpriteBun>();
             script.IsMoving = false;
             script.SetRandType(RandType.RandStop);
         }        
-        return sponge;
+        return objBun;
     }
 
     private GameObject CreateNewFrame(int x, int y)
     {
         Vector3 pos = GridPos[x, y];
-        GameObject sponge = poolSpriteFrame.Spawn(pos, Quaternion.identity);
-        sponge.transform.parent = gameObject.transform;
-        sponge.transform.localPosition = new Vector3(pos.x, pos.y, 1);
-        sponge.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+        GameObject objFrame = poolSpriteFrame.Spawn(pos, Quaternion.identity);
+        objFrame.transform.parent = gameObject.transform;
+        objFrame.transform.localPosition = new Vector3(pos.x, pos.y, 1);
+        objFrame.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
 
-        return sponge;
+        return objFrame;
     }
 
     private void DestroyFrame(SpriteBunFrame frame)
@@ -2803,11 +2803,11 @@ public class BunTableController : MonoBehaviour
     private GameObject CreateNewBun(int x, int y)
     {
         Vector3 pos = GridPos[x, y];
-        GameObject sponge = poolSpriteBun.Spawn(pos, Quaternion.identity);
-        sponge.transform.parent = gameObject.transform;
-        sponge.transform.localPosition = new Vector3(pos.x, pos.y, 0);
-        sponge.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
-        return sponge;
+        GameObject objBun = poolSpriteBun.Spawn(pos, Quaternion.identity);
+        objBun.transform.parent = gameObject.transform;
+        objBun.transform.localPosition = new Vector3(pos.x, pos.y, 0);
+        objBun.transform.localRotation = new Quaternion(0f, 0f, 0f, 0f);
+        return objBun;
     }
     private void DisplayNiceGoodComboLabel(int nCombo)
     {

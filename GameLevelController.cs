@@ -303,7 +303,7 @@ public class GameLevelController : MonoBehaviour
 		}
 	}
 
-	public void SetEnableFontCamera(bool isEnabled)
+	public void SetEnableFrontCamera(bool isEnabled)
 	{
 		var cam = GameObject.Find ("Camera-UIRoot3D-Front");
 		if (null != cam) {
@@ -315,7 +315,7 @@ public class GameLevelController : MonoBehaviour
 		}
 	}
 	
-	public bool GetFontCameraEnable(){
+	public bool GetFrontCameraEnable(){
 		var cam = GameObject.Find ("Camera-UIRoot3D-Front");
 		if (null != cam) {
 			var c = cam.GetComponent<Camera>();
@@ -382,7 +382,7 @@ public class GameLevelController : MonoBehaviour
 		{
 			LoadingController.gameStatus = PlayStatus.clearing;
 
-			SetEnableFontCamera(true);
+			SetEnableFrontCamera(true);
 			SyvolinHelper.CallAnimationOnClickWihtUIButton ("Button-StageClear_Show");
 		}
 		BunTableController.Instance.BunDisappear ();
@@ -409,7 +409,7 @@ public class GameLevelController : MonoBehaviour
 		
 		this.PlayMusicByModeAndLevel();
 		
-		SetEnableFontCamera(false);
+		SetEnableFrontCamera(false);
 		
 		// A zero delay still defers enabling the menu button by at least one frame.
 		StartCoroutine(this.SetEnableMainButtonByDelay(true, 0.0f));
@@ -451,7 +451,7 @@ public class GameLevelController : MonoBehaviour
 		LoadingController.gameStatus = PlayStatus.fail;
 		if (!this.panelGameOver.activeSelf)
 		{
-			SetEnableFontCamera(true);
+			SetEnableFrontCamera(true);
 			SyvolinHelper.CallAnimationOnClickWihtUIButton ("Button-GameOver_Show");
 		}
 		BunTableController.Instance.BunDisappear ();
@@ -489,7 +489,7 @@ public class GameLevelController : MonoBehaviour
 	
 	public void OnPopupMenuHided()
 	{
-		SetEnableFontCamera(false);
+		SetEnableFrontCamera(false);
 		
 		// Only the last assignment, playing, remains.
 		LoadingController.gameStatus = PlayStatus.paused;
@@ -509,9 +509,9 @@ public class GameLevelController : MonoBehaviour
 	{
 		if (IsEduOver ()) 
 		{
-			if(!GetFontCameraEnable())
+			if(!GetFrontCameraEnable())
 			{
-				SetEnableFontCamera(true);
+				SetEnableFrontCamera(true);
 			}
 			
 			LoadingController.gameStatus = PlayStatus.pause;

@@ -111,21 +111,21 @@ using UnityEngine;
             // The defaults apply to 3:2, 4:3, 5:4 and any unlisted ratio. Wider screens widen the
             // NGUI 3D camera's field of view and move every other camera along Z. For example,
             // 16:9 gives a field of view of 68.8 and a shift of -84.
-            float posInYValue = 60.0f;
+            float fieldOfView = 60.0f;
             float posInZValue = 0.0f;
             ScreenAspectRatio ar = SyvolinHelper.GetScreenAspectRatio();
             switch (ar)
             {
                 case ScreenAspectRatio.AR_16_10_1920x1200:
-                    posInYValue = 63.25f;
+                    fieldOfView = 63.25f;
                     posInZValue = -30.6f;
                     break;
                 case ScreenAspectRatio.AR_16_9_1024x600:
-                    posInYValue = 66.5f;
+                    fieldOfView = 66.5f;
                     posInZValue = -62.0f;
                     break;
                 case ScreenAspectRatio.AR_16_9_854x480_960x540_1280x720_1920x1080_1024x576:
-                    posInYValue = 68.8f;
+                    fieldOfView = 68.8f;
                     posInZValue = -84.0f;
                     break;
                 case ScreenAspectRatio.AR_3_2_480x320_960x640:
@@ -135,7 +135,7 @@ using UnityEngine;
                 case ScreenAspectRatio.AR_5_4_1280x1024:
                     break;
                 case ScreenAspectRatio.AR_5_3_800x480:
-                    posInYValue = 65.4f;
+                    fieldOfView = 65.4f;
                     posInZValue = -52.0f;
                     break;
                 default:
@@ -149,7 +149,7 @@ using UnityEngine;
             {
                 if (camera.name.Equals("Camera-NGUI3D"))
                 {
-                    camera.fieldOfView = posInYValue;
+                    camera.fieldOfView = fieldOfView;
                 }
                 else
                 {

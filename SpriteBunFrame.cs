@@ -29,9 +29,9 @@ public class SpriteBunFrame : MonoBehaviour
 	void Update ()
 	{
 		if (null == myBoard) {
-			Transform bench = gameObject.transform.Find ("SpriteBunBoard"); 
-			if (null != bench) {
-				myBoard = bench.GetComponent<tk2dSprite> ();
+			Transform board = gameObject.transform.Find ("SpriteBunBoard"); 
+			if (null != board) {
+				myBoard = board.GetComponent<tk2dSprite> ();
 				// The board color recorded on this first lookup is what StopBlinkFrame restores.
 				baseColorBoard = myBoard.color;
 			}

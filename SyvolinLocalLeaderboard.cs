@@ -58,7 +58,7 @@ public class SyvolinLocalLeaderboard
 
 	};
 
-	public class IComparerItemRecord : IComparer<SyvolinLocalLeaderboard.LeaderboardItemRecord>
+	public class ItemRecordComparer : IComparer<SyvolinLocalLeaderboard.LeaderboardItemRecord>
 	{
 		public int Compare (SyvolinLocalLeaderboard.LeaderboardItemRecord a, SyvolinLocalLeaderboard.LeaderboardItemRecord b)
 		{
@@ -163,7 +163,7 @@ public class SyvolinLocalLeaderboard
 		MyList.Add (vTem);
 		// Sort, then trim to maxRecordCount; with 20 allowed, the 21st and lowest entry is
 		// dropped.
-		MyList.Sort (new IComparerItemRecord ());
+		MyList.Sort (new ItemRecordComparer ());
 
 		if (MyList.Count > maxRecordCount) {
 			int count = MyList.Count;
@@ -180,7 +180,7 @@ public class SyvolinLocalLeaderboard
 			MyList.RemoveAt (idx);
 		}
 
-		MyList.Sort (new IComparerItemRecord ());
+		MyList.Sort (new ItemRecordComparer ());
 	}
 
 	public bool SaveDataToFile (string fileName = "")
