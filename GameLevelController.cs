@@ -140,7 +140,7 @@ public class GameLevelController : MonoBehaviour
 			GameLevelController.instance = this;
 		}
 		
-		for (int i=0; i<7; ++i) 
+		for (int i=0; i<GameLevelController.gsItems.Length; ++i) 
 		{
 			
 			// Board width left after a normalBoardWidth margin on each side, split per column.

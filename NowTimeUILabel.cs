@@ -10,7 +10,7 @@ public class NowTimeUILabel : MonoBehaviour {
 	void Start () {
         this.myLabel = this.gameObject.GetComponent<UILabel>();
         // Refreshes every 0.25 s so the seconds field never lags by more than a quarter second.
-        this.InvokeRepeating("UpdateNowTime", 00.0f, UPDATE_TIME);
+        this.InvokeRepeating("UpdateNowTime", 0.0f, UPDATE_TIME);
 	}
 
     private void UpdateNowTime()

@@ -261,8 +261,8 @@ public class SpriteBun : MonoBehaviour
 		// Type t picks sprite "bun-" plus letter 'A'+t, e.g. 3 gives "bun-D", and a fixed
 		// expression per type; types above 8 all use expression 5.
 		if (imageType == 0) {
-			SetBunTypeTo ("bun-" + ((char)(65 + bunType)));
-			spirteBaseName = "bun-" + ((char)(65 + bunType));
+			SetBunTypeTo ("bun-" + ((char)('A' + bunType)));
+			spirteBaseName = "bun-" + ((char)('A' + bunType));
 
 			switch (t) {
 
@@ -445,7 +445,7 @@ public class SpriteBun : MonoBehaviour
 	{
 		expressionType = t;
 		// Expression 3 maps to clip "BunExpressionD".
-		SetExpressionTo ("BunExpression" + ((char)(65 + expressionType)));
+		SetExpressionTo ("BunExpression" + ((char)('A' + expressionType)));
 	}
 
 	public void SetExpressionTo (string newExpressionName)
