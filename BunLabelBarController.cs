@@ -106,9 +106,7 @@ public class BunLabelBarController : MonoBehaviour {
         // 首先抖动并放大
         iTweenExtensions.PunchScale(objScore, new Vector3(32, 32, 1), 0.6f, 0.0f);
 
-        Transform labelScoreNumber = UserDataController.Instance.LabelScoreNumber.transform;
-        GameObject objScoreNumber = labelScoreNumber.gameObject;
-        Vector3 p2 = objScoreNumber.transform.position;
+        Vector3 p2 = UserDataController.Instance.LabelScoreNumber.transform.position;
 
         iTweenExtensions.MoveTo(objScore, p2, 0.6f, 0.6f, EaseType.easeInQuart);
         // 然后缩小消失

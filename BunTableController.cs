@@ -327,8 +327,7 @@ public class BunTableController : MonoBehaviour
             {
                 // This runs only on a settled board. The comboCount reset below then ends the
                 // current cascade chain.
-                bool b = gameLogic.CheckTableBunTypesAndRepairTypes(false);
-                if (b)
+                if (gameLogic.CheckTableBunTypesAndRepairTypes(false))
                 {
                     // A pause request takes effect only once the board is quiet. All tweens are
                     // frozen so nothing moves while paused.
@@ -768,8 +767,7 @@ public class BunTableController : MonoBehaviour
         Ray ray = GameLevelController.Instance.GameCamera.ScreenPointToRay(pos);
         if (Physics.Raycast(ray, out hit, Mathf.Infinity, GameLevelController.Instance.GameCamera.cullingMask))
         {
-            SpriteBun sponge = hit.transform.GetComponent<SpriteBun>();
-            return sponge;
+            return hit.transform.GetComponent<SpriteBun>();
         }
         return null;
     }
@@ -887,7 +885,6 @@ public class BunTableController : MonoBehaviour
     public int GetFiveBombo(SpriteBun bun)
     {
         int nCount = 0;
-        Vector3 pos = bun.transform.position;
         for (int x = 0; x < normalGridColumnCount; x++)
         {
             for (int y = 0; y < normalGridRowCount; y++)
@@ -930,7 +927,7 @@ public class BunTableController : MonoBehaviour
 
     public int GetCombo8Bombo(SpriteBun bun)
     {
-        int x = bun.Cell.x; int y = bun.Cell.y;
+        int x = bun.Cell.x;
         // Three columns are cleared: the bomb's own and two more at a distance of 2. They go to
         // the right where room allows and otherwise to the left. For 10 columns and x = 7 this
         // gives columns 7, 5 and 3. A column of -1 is skipped by GetColumnBombo.
@@ -1931,10 +1928,9 @@ public class BunTableController : MonoBehaviour
     /// </summary>
     private IEnumerator DelayDestroyEffectObjectWithPool(GameObject go, GameObjectPool pool, float t)
     {
-        float dtt1 = t;
-        yield return new WaitForSeconds(dtt1);
+        yield return new WaitForSeconds(t);
         SetParticlesActive(go, false);
-        yield return new WaitForSeconds(dtt1 / 10.0f);
+        yield return new WaitForSeconds(t / 10.0f);
         pool.Destroy(go);
     }
 
@@ -2304,8 +2300,6 @@ public class BunTableController : MonoBehaviour
 
     private void MoveBunWithPathByL2R(SpriteBun me, SpriteBun target)
     {
-        Vector3 pos = me.transform.position;
-        Vector3 pt = target.transform.position;
         Hashtable moveHash = new Hashtable();
         moveHash.Add("Time", timeByExchangeBun);
         moveHash.Add("LoopType", iTween.LoopType.none);
@@ -2318,8 +2312,6 @@ public class BunTableController : MonoBehaviour
     }
     private void MoveBunWithPathByR2L(SpriteBun me, SpriteBun target)
     {
-        Vector3 pos = me.transform.position;
-        Vector3 pt = target.transform.position;
         Hashtable moveHash = new Hashtable();
         moveHash.Add("Time", timeByExchangeBun);
         moveHash.Add("LoopType", iTween.LoopType.none);
@@ -2332,8 +2324,6 @@ public class BunTableController : MonoBehaviour
     }
     private void MoveBunWithPathByU2D(SpriteBun me, SpriteBun target)
     {
-        Vector3 pos = me.transform.position;
-        Vector3 pt = target.transform.position;
         Hashtable moveHash = new Hashtable();
         moveHash.Add("Time", timeByExchangeBun);
         moveHash.Add("LoopType", iTween.LoopType.none);
@@ -2346,8 +2336,6 @@ public class BunTableController : MonoBehaviour
     }
     private void MoveBunWithPathByD2U(SpriteBun me, SpriteBun target)
     {
-        Vector3 pos = me.transform.position;
-        Vector3 pt = target.transform.position;
         Hashtable moveHash = new Hashtable();
         moveHash.Add("Time", timeByExchangeBun);
         moveHash.Add("LoopType", iTween.LoopType.none);
@@ -2567,8 +2555,6 @@ public class BunTableController : MonoBehaviour
             }
         }
 
-        SpriteBun one = gameLogic.GetOneTipFast();
-
         // Counts hint candidates by trying every right and down swap on a copy of the grid. Each
         // swap is tested with GetMatchList and then undone. A cell is kept if either swap makes a
         // match.
@@ -2721,15 +2707,14 @@ public class BunTableController : MonoBehaviour
             if (null != nextBun)
             {
                 nextBun.StartBlinkFrame();
-                GameObject goInterm = nextBun.gameObject;
-                iTween.ScaleFrom(goInterm, 
+                iTween.ScaleFrom(nextBun.gameObject, 
                                  iTween.Hash("name", "Tip",
                                             "Time", 1.0f,
                                  "LoopType", iTween.LoopType.none, 
                                  "Scale", new Vector3(0.8f,0.8f,0.8f), 
                                  "oncomplete", "TipOneTime",
                                  "oncompletetarget", this.gameObject,
-                                 "OnCompleteParams", goInterm));
+                                 "OnCompleteParams", nextBun.gameObject));
             }
             else
             {

@@ -24,9 +24,9 @@ public class EducationScript : MonoBehaviour
                         break;
                     case TouchPhase.Moved:
 						LoadingController.paramInt = 0;
-                        // The loaded object is unused; only its constructor runs, with the classic
+                        // Nothing is loaded; only the constructor runs, with the classic
                         // record file.
-                        GameStatusSaverLoader nsl = new GameStatusSaverLoader(Const.FILE_RECORD_CLASSIC);
+                        new GameStatusSaverLoader(Const.FILE_RECORD_CLASSIC);
                         // The "educated" flag marks the tutorial as seen before the classic game
                         // loads.
                         PlayerPrefs.SetString("educated", "yes");

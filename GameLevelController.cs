@@ -620,8 +620,6 @@ public class GameLevelController : MonoBehaviour
 	{
 		LoadingController.gameStatus = PlayStatus.loading;
 
-		GameSizeItem gsItem = new GameSizeItem ();
-		
 		nowGridIndex = LoadingController.paramInt + 2;
 		
 		if(LoadingController.paramInt < 2)
@@ -650,7 +648,7 @@ public class GameLevelController : MonoBehaviour
 			}
 		}
 		
-		gsItem = GameLevelController.gsItems[nowGridIndex];
+		GameSizeItem gsItem = GameLevelController.gsItems[nowGridIndex];
 		
 		BunTableController.Instance.SetGameTableSize(gsItem);
 		
@@ -694,9 +692,7 @@ public class GameLevelController : MonoBehaviour
 		
 		iTween.Stop ();
 		
-		LevelStart ls = new LevelStart ();
-		
-		ls.Start ();
+		new LevelStart ().Start ();
 		
 		gameResume();
 

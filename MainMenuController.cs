@@ -92,8 +92,6 @@ using UnityEngine;
             }
 
             Application.targetFrameRate = 60;
-
-            Vector3 pos = this.mainButtonGroup.transform.FindChild("ButtonPlay").gameObject.transform.position;
         }
 
 

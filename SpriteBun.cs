@@ -402,7 +402,7 @@ public class SpriteBun : MonoBehaviour
 		if (RandType.Randing == randType) {
 			isRandType = true;
 			currentRandType = 0;
-			maxRandType = (int)maxType;
+			maxRandType = maxType;
 			// Restarts at type 0 and re-rolls every 0.099 s.
 			InvokeRepeating ("UpdateBunType", 0.0f, 0.099f);
 

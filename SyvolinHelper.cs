@@ -35,7 +35,7 @@ public sealed class SyvolinHelper
     public static ScreenAspectRatio GetScreenAspectRatio()
     {
         //Yes, i use Altitude like a silly window that takes me higher.
-        float altitude = (float)Screen.height / (float)Screen.width;
+        float altitude = (float)Screen.height / Screen.width;
 
         // The checks run in order, and the 5:3 band 1.6 to 1.7 sits last, so 1.6 to 1.65 already
         // matches 16:10; only 1.65 to 1.69 reaches 5:3.

@@ -159,16 +159,13 @@ public class SyvolinLocalLeaderboard
 
 	public void AddNewRecord (UInt64 score, string name = "")
 	{
-		LeaderboardItemRecord vTem = new LeaderboardItemRecord (score, name);
-		MyList.Add (vTem);
+		MyList.Add (new LeaderboardItemRecord (score, name));
 		// Sort, then trim to maxRecordCount; with 20 allowed, the 21st and lowest entry is
 		// dropped.
 		MyList.Sort (new ItemRecordComparer ());
 
 		if (MyList.Count > maxRecordCount) {
-			int count = MyList.Count;
-
-			MyList.RemoveRange (maxRecordCount, count - maxRecordCount);
+			MyList.RemoveRange (maxRecordCount, MyList.Count - maxRecordCount);
 		}
 	}
 

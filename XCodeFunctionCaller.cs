@@ -38,9 +38,6 @@ public class XCodeFunctionCaller : MonoBehaviour
                 }
         }
 
-        // Nothing from this block changes the result; the method always returns false.
-        float sec = Time.deltaTime;
-        sec /= 2;
         return false;
     }
 

@@ -241,7 +241,7 @@ public class iTween
                 break;
             case Kind.Value:
                 object value = t.from is Color ? Color.Lerp((Color)t.from, (Color)t.to, p)
-                    : (object)(Convert.ToSingle(t.from) + (Convert.ToSingle(t.to) - Convert.ToSingle(t.from)) * p);
+                    : Convert.ToSingle(t.from) + (Convert.ToSingle(t.to) - Convert.ToSingle(t.from)) * p;
                 Send(t, "onupdate", value, true);
                 break;
         }
